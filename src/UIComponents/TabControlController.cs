@@ -1,0 +1,9 @@
+namespace ENContainer.UI
+{
+	class TabControlController
+	{
+		public TabControlController()
+		{
+		}
+	}
+}
