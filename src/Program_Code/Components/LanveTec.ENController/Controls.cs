@@ -4,7 +4,6 @@ using System;
 using System.Xml;
 using LanveTec.ENController.UI;
 using System.Windows.Forms;
-using LanveTec.ENController.UI.ControlPropertyTypes;
 using LanveTec.ENController.Provider;
 
 namespace LanveTec.ENController.UI

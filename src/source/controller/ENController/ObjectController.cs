@@ -310,7 +310,7 @@ namespace LanveTec.ENController.UI
 						{
 							XmlDocument d = new XmlDocument();
 							d.XmlResolver = null;
-							d.Load(s);
+							d.Load(Path.Combine(controller.ScriptDirectory, Path.GetFileName(s)));
 							Run(d.DocumentElement);
 						}
 						finally
