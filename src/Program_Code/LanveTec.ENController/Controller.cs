@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -20,6 +21,7 @@ namespace LanveTec.ENController
 		private Stack<string> logPaths = new Stack<string>();
 		private Stack<XmlElement> windowStack = new Stack<XmlElement>();
 		private XmlElement messageBoxElement;
+		private List<Form> knownForms;
 		private string scriptDirectory;
 		private DateTime startTime;
 		#endregion
@@ -50,12 +52,15 @@ namespace LanveTec.ENController
 			ResetStartTime();
 			PushLog(Path.GetFullPath(logPath));
 			PushWindowStack(script.DocumentElement);
+			knownForms = Application.OpenForms.Cast<Form>().ToList();
+			Application.Idle += OnIdle;
 			try
 			{
 				new FormController(Application.OpenForms[0], this).Run(script.DocumentElement);
 			}
 			finally
 			{
+				Application.Idle -= OnIdle;
 				PopWindowStack();
 				PopLogElement();
 			}
@@ -244,6 +249,44 @@ namespace LanveTec.ENController
 		internal void SetMessageBoxElement(XmlElement e)
 		{
 			messageBoxElement = e;
+		}
+
+		/// <summary>
+		/// runs the commands meant for each form that opened since the last check; a modal dialog's own message loop raises Idle too
+		/// </summary>
+		private void OnIdle(object sender, EventArgs e)
+		{
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+			{
+				if (knownForms.Contains(form))
+					continue;
+				knownForms.Add(form);
+				XmlElement windowElement = FindWindowElement(form);
+				if (windowElement == null)
+				{
+					windowElement = messageBoxElement;
+					messageBoxElement = null;
+				}
+				if (windowElement != null)
+					new FormController(form, this).Run(windowElement);
+			}
+		}
+
+		/// <summary>
+		/// the window element named after the form's Name or Text, looked for from the innermost command outwards
+		/// </summary>
+		private XmlElement FindWindowElement(Form form)
+		{
+			foreach (XmlElement commandElement in windowStack)
+			{
+				foreach (XmlElement windowElement in commandElement.SelectNodes("window"))
+				{
+					string name = windowElement.GetAttribute("name");
+					if (name == form.Name || name == form.Text)
+						return windowElement;
+				}
+			}
+			return null;
 		}
 		#endregion
 	}
