@@ -69,5 +69,16 @@ namespace LanveTec.ENController.Tests
 			log.Load(logPath);
 			return log.DocumentElement;
 		}
+
+		/// <summary>
+		/// checks that the log holds asserts, all of which passed, and no error
+		/// </summary>
+		internal static void AllPass(XmlElement log)
+		{
+			Assert.Null(log.SelectSingleNode("error"));
+			Assert.NotEmpty(log.SelectNodes("assert"));
+			foreach (XmlElement e in log.SelectNodes("assert"))
+				Assert.True(e.InnerText == "pass", "assert " + e.GetAttribute("id") + " failed");
+		}
 	}
 }

@@ -388,7 +388,7 @@ namespace LanveTec.ENController.UI
 						if (ft1.TokenType == ft.TokenType && ft1.Text == ft.Text.ToUpper())
 						{
 							Formula.MakeLevel(formulaToken, i2, i);
-							i = i2 + 1;
+							i = Math.Min(i, i2 + 1);
 							i2 = i + 1;
 							break;
 						}
