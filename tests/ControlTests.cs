@@ -10,26 +10,17 @@ namespace LanveTec.ENController.Tests
 	/// </summary>
 	public class ControlTests
 	{
-		private static T Add<T>(Control parent, T control, string name, string text = null) where T : Control
-		{
-			control.Name = name;
-			if (text != null)
-				control.Text = text;
-			parent.Controls.Add(control);
-			return control;
-		}
-
 		[Fact]
 		public void PressesButtonsAndToggles()
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Button button = Add(form, new Button(), "go", "Go");
+				Button button = ScriptRunner.Add(form, new Button(), "go", "Go");
 				button.Click += delegate { button.Text = "clicked"; };
-				Add(form, new CheckBox(), "check");
-				Add(form, new CheckBox(), "three").ThreeState = true;
-				Add(form, new RadioButton(), "first").Checked = true;
-				Add(form, new RadioButton(), "second");
+				ScriptRunner.Add(form, new CheckBox(), "check");
+				ScriptRunner.Add(form, new CheckBox(), "three").ThreeState = true;
+				ScriptRunner.Add(form, new RadioButton(), "first").Checked = true;
+				ScriptRunner.Add(form, new RadioButton(), "second");
 			}, @"<script>
 	<control path='go'><invoke/></control>
 	<assert id='button'>{go/@Text} = 'clicked'</assert>
@@ -56,12 +47,12 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Add(form, new ComboBox(), "combo").Items.AddRange(new object[] { "a", "b", "c" });
-				ListBox list = Add(form, new ListBox(), "list");
+				ScriptRunner.Add(form, new ComboBox(), "combo").Items.AddRange(new object[] { "a", "b", "c" });
+				ListBox list = ScriptRunner.Add(form, new ListBox(), "list");
 				list.SelectionMode = SelectionMode.MultiExtended;
 				list.Items.AddRange(new object[] { "x", "y", "z" });
-				Add(form, new CheckedListBox(), "checks").Items.AddRange(new object[] { "p", "q" });
-				ListView view = Add(form, new ListView(), "view");
+				ScriptRunner.Add(form, new CheckedListBox(), "checks").Items.AddRange(new object[] { "p", "q" });
+				ListView view = ScriptRunner.Add(form, new ListView(), "view");
 				view.View = View.Details;
 				view.CheckBoxes = true;
 				view.Columns.Add("A");
@@ -98,7 +89,9 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				TreeNode root = Add(form, new TreeView(), "tree").Nodes.Add("Root");
+				TreeView tree = ScriptRunner.Add(form, new TreeView(), "tree");
+				tree.LabelEdit = true;
+				TreeNode root = tree.Nodes.Add("Root");
 				root.Nodes.Add("Child");
 				root.Nodes.Add("Other");
 			}, @"<script>
@@ -106,8 +99,11 @@ namespace LanveTec.ENController.Tests
 	<assert id='select'>{tree/@SelectedNode/@Text} = 'Child'</assert>
 	<control path='tree/Root'><expand/></control>
 	<assert id='expand'>{tree/Root/@IsExpanded}</assert>
+	<control path='tree/Root/Other'><beginEdit/></control>
+	<assert id='beginEdit'>{tree/Root/Other/@IsEditing}</assert>
+	<control path='tree/Root/Other'><endEdit/></control>
 	<control path='tree/TreeNode[Root]'><collapse/></control>
-	<assert id='collapse'>NOT {tree/Root/@IsExpanded} AND {tree/TreeNode[Root]/TreeNode[Other]/@Text} = 'Other'</assert>
+	<assert id='collapse'>NOT {tree/Root/@IsExpanded} AND NOT {tree/Root/Other/@IsEditing} AND {tree/TreeNode[Root]/TreeNode[Other]/@Text} = 'Other'</assert>
 </script>");
 			ScriptRunner.AllPass(log);
 		}
@@ -117,7 +113,7 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				DataGridView grid = Add(form, new DataGridView(), "grid");
+				DataGridView grid = ScriptRunner.Add(form, new DataGridView(), "grid");
 				grid.SetBounds(0, 0, 300, 120);
 				grid.AllowUserToAddRows = false;
 				grid.Columns.Add("a", "ColA");
@@ -152,18 +148,18 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				TabControl tabs = Add(form, new TabControl(), "tabs");
-				Add(tabs, new TabPage(), "first", "First");
-				Add(tabs, new TabPage(), "second", "Second");
-				SplitContainer split = Add(form, new SplitContainer(), "split");
-				Add(split.Panel2, new Button(), "inner");
-				ToolStripContainer container = Add(form, new ToolStripContainer(), "container");
+				TabControl tabs = ScriptRunner.Add(form, new TabControl(), "tabs");
+				ScriptRunner.Add(tabs, new TabPage(), "first", "First");
+				ScriptRunner.Add(tabs, new TabPage(), "second", "Second");
+				SplitContainer split = ScriptRunner.Add(form, new SplitContainer(), "split");
+				ScriptRunner.Add(split.Panel2, new Button(), "inner");
+				ToolStripContainer container = ScriptRunner.Add(form, new ToolStripContainer(), "container");
 				ToolStrip strip = new ToolStrip();
 				ToolStripButton bold = new ToolStripButton("Bold");
 				bold.Click += delegate { bold.Checked = true; };
 				strip.Items.Add(bold);
 				container.TopToolStripPanel.Controls.Add(strip);
-				Add(container.ContentPanel, new TextBox(), "content");
+				ScriptRunner.Add(container.ContentPanel, new TextBox(), "content");
 			}, @"<script>
 	<control path='tabs/second'><select/></control>
 	<assert id='tab'>{tabs/@SelectedTab/@Name} = 'second'</assert>
@@ -181,11 +177,11 @@ namespace LanveTec.ENController.Tests
 			string clicked = "";
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				MenuStrip menu = Add(form, new MenuStrip(), "menu");
+				MenuStrip menu = ScriptRunner.Add(form, new MenuStrip(), "menu");
 				ToolStripMenuItem file = new ToolStripMenuItem("File");
 				file.DropDownItems.Add("Open", null, delegate { clicked += "open "; });
 				menu.Items.Add(file);
-				ToolStrip strip = Add(form, new ToolStrip(), "strip");
+				ToolStrip strip = ScriptRunner.Add(form, new ToolStrip(), "strip");
 				ToolStripButton save = new ToolStripButton("Save", null, delegate { clicked += "save "; }, "saveButton");
 				ToolStripDropDownButton more = new ToolStripDropDownButton("More");
 				more.DropDownItems.Add("Print", null, delegate { clicked += "print "; });
@@ -207,8 +203,8 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Add(form, new TextBox(), "box");
-				Add(form, new RichTextBox(), "rich");
+				ScriptRunner.Add(form, new TextBox(), "box");
+				ScriptRunner.Add(form, new RichTextBox(), "rich");
 			}, @"<script>
 	<control path='box'><setValue>hello world</setValue></control>
 	<control path='box/text[lo]'><select/></control>

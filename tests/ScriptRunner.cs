@@ -41,6 +41,12 @@ namespace LanveTec.ENController.Tests
 					build(form);
 					form.Shown += delegate
 					{
+						// send reaches only the active window: wait until the window manager has activated the form
+						for (int i = 0; i < 300 && Form.ActiveForm != form; i++)
+						{
+							Application.DoEvents();
+							Thread.Sleep(10);
+						}
 						try
 						{
 							new Controller().Run(Path.Combine(folder, "script.xml"), logPath);
@@ -71,11 +77,24 @@ namespace LanveTec.ENController.Tests
 		}
 
 		/// <summary>
+		/// adds a named control to a parent
+		/// </summary>
+		internal static T Add<T>(Control parent, T control, string name, string text = null) where T : Control
+		{
+			control.Name = name;
+			if (text != null)
+				control.Text = text;
+			parent.Controls.Add(control);
+			return control;
+		}
+
+		/// <summary>
 		/// checks that the log holds asserts, all of which passed, and no error
 		/// </summary>
 		internal static void AllPass(XmlElement log)
 		{
-			Assert.Null(log.SelectSingleNode("error"));
+			XmlNode error = log.SelectSingleNode("error");
+			Assert.True(error == null, error == null ? "" : error.InnerText);
 			Assert.NotEmpty(log.SelectNodes("assert"));
 			foreach (XmlElement e in log.SelectNodes("assert"))
 				Assert.True(e.InnerText == "pass", "assert " + e.GetAttribute("id") + " failed");

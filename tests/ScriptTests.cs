@@ -37,9 +37,7 @@ namespace LanveTec.ENController.Tests
 	{
 		private static void AddBox(Form form)
 		{
-			TextBox box = new TextBox();
-			box.Name = "box";
-			form.Controls.Add(box);
+			ScriptRunner.Add(form, new TextBox(), "box");
 		}
 
 		[Fact]
@@ -61,17 +59,9 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Panel panel = new Panel();
-				panel.Name = "panel";
-				GroupBox group = new GroupBox();
-				group.Name = "group";
-				group.Text = "Group Box";
-				TextBox box = new TextBox();
-				box.Name = "a/b";
-				box.Text = "x";
-				group.Controls.Add(box);
-				panel.Controls.Add(group);
-				form.Controls.Add(panel);
+				Panel panel = ScriptRunner.Add(form, new Panel(), "panel");
+				GroupBox group = ScriptRunner.Add(panel, new GroupBox(), "group", "Group Box");
+				ScriptRunner.Add(group, new TextBox(), "a/b", "x");
 			}, @"<script>
 	<assert id='name'>{panel/group/a\/b/@Text} = ""x""</assert>
 	<assert id='type'>{Panel/GroupBox[Group Box]/TextBox[a\/b]/@Text} = ""x"" AND {Panel/GroupBox/TextBox/@Text} = ""x""</assert>
@@ -87,13 +77,7 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Panel panel = new Panel();
-				panel.Name = "panel";
-				Button button = new Button();
-				button.Name = "go";
-				button.Text = "Go";
-				panel.Controls.Add(button);
-				form.Controls.Add(panel);
+				ScriptRunner.Add(ScriptRunner.Add(form, new Panel(), "panel"), new Button(), "go", "Go");
 			}, @"<script>
 	<control path='panel'><describe id='panel'/></control>
 	<control path='panel/go'><describe id='go'/></control>
@@ -123,9 +107,7 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				ProviderLabel slow = new ProviderLabel();
-				slow.Name = "slow";
-				form.Controls.Add(slow);
+				ScriptRunner.Add(form, new ProviderLabel(), "slow");
 			}, @"<script>
 	<control path='slow'><invokeMethod name='Wait'/></control>
 	<timestamp id='first'/>
@@ -172,9 +154,7 @@ namespace LanveTec.ENController.Tests
 			XmlElement log = ScriptRunner.Run(form =>
 			{
 				AddBox(form);
-				ProviderLabel provider = new ProviderLabel();
-				provider.Name = "provider";
-				form.Controls.Add(provider);
+				ScriptRunner.Add(form, new ProviderLabel(), "provider");
 			}, @"<script>
 	<control path='provider'><invoke/></control>
 	<assert id='invoke'>{provider/@Text} = 'invoked'</assert>

@@ -15,25 +15,18 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Label answer = new Label();
-				answer.Name = "answer";
-				Button ask = new Button();
-				ask.Name = "ask";
-				ask.Click += delegate
+				Label answer = ScriptRunner.Add(form, new Label(), "answer");
+				ScriptRunner.Add(form, new Button(), "ask").Click += delegate
 				{
 					Form dialog = new Form();
 					dialog.Name = "askDialog";
-					TextBox text = new TextBox();
-					text.Name = "text";
-					Button ok = new Button();
-					ok.Name = "ok";
+					TextBox text = ScriptRunner.Add(dialog, new TextBox(), "text");
+					Button ok = ScriptRunner.Add(dialog, new Button(), "ok");
 					ok.Top = 30;
 					ok.DialogResult = DialogResult.OK;
-					dialog.Controls.AddRange(new Control[] { text, ok });
 					if (dialog.ShowDialog(form) == DialogResult.OK)
 						answer.Text = "answer " + text.Text;
 				};
-				form.Controls.AddRange(new Control[] { answer, ask });
 			}, @"<script>
 	<control path='ask'>
 		<invoke/>
@@ -52,12 +45,8 @@ namespace LanveTec.ENController.Tests
 		{
 			XmlElement log = ScriptRunner.Run(form =>
 			{
-				Label answer = new Label();
-				answer.Name = "answer";
-				Button ask = new Button();
-				ask.Name = "ask";
-				ask.Click += delegate { answer.Text = MessageBox.Show("Sure?", "Question", MessageBoxButtons.YesNo).ToString(); };
-				form.Controls.AddRange(new Control[] { answer, ask });
+				Label answer = ScriptRunner.Add(form, new Label(), "answer");
+				ScriptRunner.Add(form, new Button(), "ask").Click += delegate { answer.Text = MessageBox.Show("Sure?", "Question", MessageBoxButtons.YesNo).ToString(); };
 			}, @"<script>
 	<messageBox><control path='Button[No]'><invoke/></control></messageBox>
 	<control path='ask'><invoke/></control>
