@@ -100,6 +100,7 @@ namespace LanveTec.ENController.Tests
 		[InlineData("(1, 2) = 1")]
 		[InlineData("1 # 2")]
 		[InlineData("bogus")]
+		[InlineData("NOT (TRUE < FALSE)")]
 		public void ReportsBadValuesAndSyntax(string formula)
 		{
 			Assert.NotNull(Error(formula));
@@ -117,6 +118,21 @@ namespace LanveTec.ENController.Tests
 			try
 			{
 				Assert.True(Evaluate("LOCALIZE('2.5') = '2,5'").BooleanValue);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void ReadsDecimalNumbersWhateverTheCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				Assert.True(Evaluate("1 + 2.5 = 3.5").BooleanValue);
 			}
 			finally
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using LanveTec.ENController.Utilities;
 using System.Xml;
 
@@ -57,7 +58,7 @@ namespace LanveTec.ENController.UI
 						i++;
 						break;
 					case TokenType.Number:
-						this.SetNumber(double.Parse(currentToken.Text), double.Parse(currentToken.Text));
+						this.SetNumber(double.Parse(currentToken.Text, CultureInfo.InvariantCulture), double.Parse(currentToken.Text, CultureInfo.InvariantCulture));
 						i++;
 						break;
 					case TokenType.Symbol:
@@ -67,7 +68,7 @@ namespace LanveTec.ENController.UI
 							FormulaValue argument = new FormulaValue(tokenTreeLayer, ref i, sco, thisObject, formulaListener);
 							if (argument.PropertyType is BooleanPropertyType)
 							{
-								Value = !argument.BooleanValue;
+								SetBoolean(!argument.BooleanValue);
 							}
 							else
 							{
@@ -331,7 +332,7 @@ namespace LanveTec.ENController.UI
 						
 					case TokenType.Number:
 						{
-							SetNumber(double.Parse(token.Text), double.Parse(token.Text));
+							SetNumber(double.Parse(token.Text, CultureInfo.InvariantCulture), double.Parse(token.Text, CultureInfo.InvariantCulture));
 							break;
 						}
 						
@@ -437,7 +438,7 @@ namespace LanveTec.ENController.UI
 						}
 					case TokenType.Number:
 						{
-							SetNumber(double.Parse(currentToken.Text), double.Parse(currentToken.Text));
+							SetNumber(double.Parse(currentToken.Text, CultureInfo.InvariantCulture), double.Parse(currentToken.Text, CultureInfo.InvariantCulture));
 							j++;
 							break;
 						}
@@ -527,7 +528,10 @@ namespace LanveTec.ENController.UI
 							}
 							case "NOT":
 								{
-									SetBoolean(!(g.BooleanValue));
+									if (g.Exception != null)
+										Exception = g.Exception;
+									else
+										SetBoolean(!(g.BooleanValue));
 									break;
 								}
 							default:

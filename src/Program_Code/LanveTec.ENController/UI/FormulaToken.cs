@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LanveTec.ENController.UI.Functions;
 
 namespace LanveTec.ENController.UI
@@ -83,7 +84,7 @@ namespace LanveTec.ENController.UI
 						while (i2 < formula.Length && 
 							!(formula[i2] == ' ' || formula[i2] == '\r' || formula[i2] == '\n' || 
 							formula[i2] == '\t' || formula[i2] == ',' || 
-							!double.TryParse(formula.Substring(i, i2 - i + 1), out double _)))
+							!double.TryParse(formula.Substring(i, i2 - i + 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double _)))
 							i2++;
 						ft.Text = formula.Substring(i, i2 - i);
 						break;
