@@ -36,6 +36,20 @@ namespace LanveTec.ENController.Tests
 			return value;
 		}
 
+		private static bool EvaluateIn(string cultureName, string formula)
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo(cultureName);
+			try
+			{
+				return Evaluate(formula).BooleanValue;
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
 		private static Exception Error(string formula)
 		{
 			try
@@ -113,31 +127,13 @@ namespace LanveTec.ENController.Tests
 			Assert.NotNull(Error("EXISTS"));
 			Assert.NotNull(Error("EXISTS({@Name}, {@Count})"));
 			Assert.NotNull(Error("LOCALIZE"));
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				Assert.True(Evaluate("LOCALIZE('2.5') = '2,5'").BooleanValue);
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
+			Assert.True(EvaluateIn("de-DE", "LOCALIZE('2.5') = '2,5'"));
 		}
 
 		[Fact]
 		public void ReadsDecimalNumbersWhateverTheCulture()
 		{
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
-			try
-			{
-				Assert.True(Evaluate("1 + 2.5 = 3.5").BooleanValue);
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
+			Assert.True(EvaluateIn("fr-FR", "1 + 2.5 = 3.5"));
 		}
 
 		[Fact]
