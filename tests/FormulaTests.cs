@@ -70,6 +70,7 @@ namespace LanveTec.ENController.Tests
 		[InlineData("1 < 2 AND 3 > 2")]
 		[InlineData("NOT (TRUE AND FALSE)")]
 		[InlineData("- 2 * 3 + 1 = -5")]
+		[InlineData("TRUE = NOT FALSE")]
 		public void KeepsPrecedence(string formula)
 		{
 			Assert.True(Evaluate(formula).BooleanValue);

@@ -386,7 +386,8 @@ namespace LanveTec.ENController.UI
 					FormulaToken ft = formulaToken.SubTree[i];
 					foreach (FormulaToken ft1 in precedenceLevel)
 					{
-						if (ft1.TokenType == ft.TokenType && ft1.Text == ft.Text.ToUpper())
+						if (ft1.TokenType == ft.TokenType && ft1.Text == ft.Text.ToUpper()
+							&& !(ft1.Text == "NOT" && i > 0 && formulaToken.SubTree[i - 1].SubTree == null && formulaToken.SubTree[i - 1].TokenType == TokenType.Symbol))
 						{
 							Formula.MakeLevel(formulaToken, i2, i);
 							i = Math.Min(i, i2 + 1);
