@@ -1,4 +1,4 @@
-namespace ENContainer.UI
+namespace LanveTec.ENController.UI
 {
 	class TabControlController
 	{
