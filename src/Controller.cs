@@ -222,7 +222,7 @@ namespace LanveTec.ENController
 		/// <summary>
 		/// returns the exception to throw in place of an inner exception, with a message that tells where it happened
 		/// </summary>
-		internal Exception Propogate(string message, Exception inner)
+		internal Exception Propagate(string message, Exception inner)
 		{
 			if (inner is ResolveException)
 				return new ResolveException(message, inner);

@@ -6,7 +6,7 @@ using Xunit;
 namespace LanveTec.ENController.Tests
 {
 	/// <summary>
-	/// Jobs 9 to 16: the commands of the controllers for each kind of control.
+	/// The commands of the controllers for each kind of control.
 	/// </summary>
 	public class ControlTests
 	{

@@ -31,7 +31,7 @@ namespace LanveTec.ENController.Tests
 	}
 
 	/// <summary>
-	/// Jobs 1 to 8: running, paths, describe, assert, timestamps, logs, imports and acting on any object.
+	/// Running a script, paths, describe, assert, timestamps, logs, imports and acting on any object.
 	/// </summary>
 	public class ScriptTests
 	{

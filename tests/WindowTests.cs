@@ -6,7 +6,7 @@ using Xunit;
 namespace LanveTec.ENController.Tests
 {
 	/// <summary>
-	/// Jobs 17 and 18: windows and dialogs that open while a command runs.
+	/// Windows and dialogs that open while a command runs.
 	/// </summary>
 	public class WindowTests
 	{
