@@ -24,7 +24,7 @@ namespace LanveTec.ENController.UI
 			{
 				GridValue gridValue = (GridValue)newValue;
 
-				if (!(bool)gridValue.HasValue || gridValue.Value == null)
+				if (!gridValue.HasValue || gridValue.Value == null)
 					gridCell.Clear();
 				else
 					gridCell.BooleanValue = gridValue.BooleanValue;

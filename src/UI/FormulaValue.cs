@@ -12,7 +12,7 @@ namespace LanveTec.ENController.UI
 		private System.Exception exception;
 
 		public FormulaValue()
-			: base((IPropertyType)null)
+			: base(null)
 		{
 		}
 
@@ -627,24 +627,23 @@ namespace LanveTec.ENController.UI
 		/// </summary>
 		public void Add(FormulaValue source)
 		{
-			FormulaValue token = source;
-			if (token.Exception != null)
+			if (source.Exception != null)
 			{
-				Exception = token.Exception;
+				Exception = source.Exception;
 				return;
 			}
 
-			if (token.PropertyType is NumericPropertyType && PropertyType is TextPropertyType
+			if (source.PropertyType is NumericPropertyType && PropertyType is TextPropertyType
 				&& !(PropertyType is NumericPropertyType))
 			{
 				// The token is treated as a Number so that type conversions are proper.
-				ConvertToNumber(token.PropertyType);
+				ConvertToNumber(source.PropertyType);
 			}
-			else if (token.PropertyType is TextPropertyType && !(token.PropertyType is NumericPropertyType)
+			else if (source.PropertyType is TextPropertyType && !(source.PropertyType is NumericPropertyType)
 				&& PropertyType is NumericPropertyType)
 			{
 				// The token is treated as a Number so that type conversions are proper.
-				token.ConvertToNumber(PropertyType);
+				source.ConvertToNumber(PropertyType);
 			}
 
 			if (Exception != null)
@@ -686,27 +685,26 @@ namespace LanveTec.ENController.UI
 		{
 			if (source != null)
 			{
-				FormulaValue token = source;
-				if (token.Exception != null)
+				if (source.Exception != null)
 				{
-					Exception = token.Exception;
+					Exception = source.Exception;
 					return;
 				}
 
-				if (token.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
+				if (source.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					ConvertToNumber(token.PropertyType);
+					ConvertToNumber(source.PropertyType);
 				}
-				else if (token.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
+				else if (source.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					token.ConvertToNumber(PropertyType);
+					source.ConvertToNumber(PropertyType);
 				}
-				else if (token.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is DateTimePropertyType)
+				else if (source.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is DateTimePropertyType)
 				{
 					// The token is treated as a DateTime so that type conversions are proper.
-					token.ConvertToDate(PropertyType);
+					source.ConvertToDate(PropertyType);
 				}
 			}
 
@@ -745,22 +743,21 @@ namespace LanveTec.ENController.UI
 		{
 			if (source != null)
 			{
-				FormulaValue token = source;
-				if (token.Exception != null)
+				if (source.Exception != null)
 				{
-					Exception = token.Exception;
+					Exception = source.Exception;
 					return;
 				}
 
-				if (token.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
+				if (source.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					ConvertToNumber(token.PropertyType);
+					ConvertToNumber(source.PropertyType);
 				}
-				else if (token.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
+				else if (source.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					token.ConvertToNumber(PropertyType);
+					source.ConvertToNumber(PropertyType);
 				}
 			}
 
@@ -794,22 +791,21 @@ namespace LanveTec.ENController.UI
 		{
 			if (source != null)
 			{
-				FormulaValue token = source;
-				if (token.Exception != null)
+				if (source.Exception != null)
 				{
-					Exception = token.Exception;
+					Exception = source.Exception;
 					return;
 				}
 
-				if (token.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
+				if (source.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					ConvertToNumber(token.PropertyType);
+					ConvertToNumber(source.PropertyType);
 				}
-				else if (token.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
+				else if (source.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					token.ConvertToNumber(PropertyType);
+					source.ConvertToNumber(PropertyType);
 
 				}
 			}
@@ -844,22 +840,21 @@ namespace LanveTec.ENController.UI
 		{
 			if (source != null)
 			{
-				FormulaValue token = source;
-				if (token.Exception != null)
+				if (source.Exception != null)
 				{
-					Exception = token.Exception;
+					Exception = source.Exception;
 					return;
 				}
 
-				if (token.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
+				if (source.PropertyType is NumericPropertyType && PropertyType.GetType() == typeof(TextPropertyType))
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					ConvertToNumber(token.PropertyType);
+					ConvertToNumber(source.PropertyType);
 				}
-				else if (token.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
+				else if (source.PropertyType.GetType() == typeof(TextPropertyType) && PropertyType is NumericPropertyType)
 				{
 					// The token is treated as a Number so that type conversions are proper.
-					token.ConvertToNumber(PropertyType);
+					source.ConvertToNumber(PropertyType);
 
 				}
 			}

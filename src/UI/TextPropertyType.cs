@@ -20,7 +20,7 @@ namespace LanveTec.ENController.UI
 			{
 				GridValue gridValue = (GridValue)newValue;
 
-				if (!(bool)gridValue.HasValue || gridValue.Value == null)
+				if (!gridValue.HasValue || gridValue.Value == null)
 					gridCell.Clear();
 				else
 					gridCell.Value = gridValue.Value.ToString();
