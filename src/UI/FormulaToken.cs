@@ -55,7 +55,7 @@ namespace LanveTec.ENController.UI
 		/// </summary>
 		private FormulaToken CheckTokenTree(string formula)
 		{
-			List<FormulaToken> l0 = new List<FormulaToken>();
+			List<FormulaToken> tokens = new List<FormulaToken>();
 
 			FormulaToken ft;
 			TokenType tt;
@@ -149,106 +149,106 @@ namespace LanveTec.ENController.UI
 						break;
 				}
 
-				l0.Add(ft);
+				tokens.Add(ft);
 			}
 
 			i2 = 0;
-			FormulaToken ft0 = Formula.MakeTokenTreeLayer(l0, 0, false, out i2);
-			if (i2 < l0.Count)
+			FormulaToken root = Formula.MakeTokenTreeLayer(tokens, 0, false, out i2);
+			if (i2 < tokens.Count)
 				throw new InvalidOperationException("the specified formula has an unbalanced right parentheses");
 
-			List<FormulaToken> l1 = new List<FormulaToken>();
+			List<FormulaToken> precedenceLevel = new List<FormulaToken>();
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.String;
 			ft.Text = "OR";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.String;
 			ft.Text = "XOR";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
-			l1.Clear();
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
+			precedenceLevel.Clear();
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.String;
 			ft.Text = "AND";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
-			l1.Clear();
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
+			precedenceLevel.Clear();
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "NOT";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
-			l1.Clear();
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
+			precedenceLevel.Clear();
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "=";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = ">";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = ">=";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "<";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "<=";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "<>";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "!=";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
-			l1.Clear();
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
+			precedenceLevel.Clear();
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "+";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "-";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "+/-";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
-			l1.Clear();
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
+			precedenceLevel.Clear();
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "/";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "*";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "&";
-			l1.Add(ft);
+			precedenceLevel.Add(ft);
 
 			ft = new FormulaToken();
 			ft.TokenType = TokenType.Symbol;
 			ft.Text = "%";
-			l1.Add(ft);
-			AddPrecedenceLevel(ft0, l1);
+			precedenceLevel.Add(ft);
+			AddPrecedenceLevel(root, precedenceLevel);
 
-			return ft0;
+			return root;
 		}
 
 		/// <summary>

@@ -119,8 +119,7 @@ namespace LanveTec.ENController.UI
 			{
 				if (methodInfo.Name == name && methodInfo.GetParameters().Length == 0)
 				{
-                    object[] parameters = null;
-					methodInfo.Invoke(Target, parameters);
+					methodInfo.Invoke(Target, null);
 					return;
 				}
 			}
@@ -144,57 +143,56 @@ namespace LanveTec.ENController.UI
 					if (s2.Length > 1)
 					{
 						s2[1] = s2[1].TrimEnd(new char[]{']'});
-						PropertyInfo o2 = Target.GetType().GetProperty(s2[0], bindingFlags);
-						if (o2 != null)
+						PropertyInfo collectionProperty = Target.GetType().GetProperty(s2[0], bindingFlags);
+						if (collectionProperty != null)
 						{
-							object t = o2.GetValue(Target, null);
-							PropertyInfo[] d = t.GetType().GetProperties(bindingFlags);
+							object collection = collectionProperty.GetValue(Target, null);
+							PropertyInfo[] collectionProperties = collection.GetType().GetProperties(bindingFlags);
 
-							object[] p = new object[1];
+							object[] indexArguments = new object[1];
 							int i;
 							if (int.TryParse(s2[1], out i))
-								p[0] = i;
+								indexArguments[0] = i;
 							else
-								p[0] = s2[1];
+								indexArguments[0] = s2[1];
 
-							foreach (PropertyInfo m in d)
+							foreach (PropertyInfo indexer in collectionProperties)
 							{
-								if (m.Name == "Item" && m.GetIndexParameters().Length == 1
-									&& m.GetIndexParameters()[0].ParameterType == p[0].GetType())
+								if (indexer.Name == "Item" && indexer.GetIndexParameters().Length == 1
+									&& indexer.GetIndexParameters()[0].ParameterType == indexArguments[0].GetType())
 								{
-									object o1;
+									object item;
 									try
 									{
-										o1 = m.GetValue(t, p);
+										item = indexer.GetValue(collection, indexArguments);
 									}
 									catch (Exception)
 									{
                                         throw new ResolveException(string.Format("the index {0} is not valid for the collection {1}", s2[1], s2[0]));
 									}
-									targetController = Controller.GetController(path, o1, this);
+									targetController = Controller.GetController(path, item, this);
 									return true;
 								}
 							}
-							foreach (MethodInfo method in t.GetType().GetMethods(bindingFlags))
+							foreach (MethodInfo method in collection.GetType().GetMethods(bindingFlags))
 							{
 								if (method.Name == "Item" && method.GetParameters().Length == 1)
 								{
-									object o1;
+									object item;
 									try
                                     {
                                         //bug in MethodInfo.Invoke does not like convert an object of type Int32 to Int16
-                                        Int16 argForComparison = new Int16();
-                                        if (method.GetParameters()[0].ParameterType == argForComparison.GetType())
+                                        if (method.GetParameters()[0].ParameterType == typeof(Int16))
                                         {
-                                            p[0] = Convert.ToInt16(p[0]);
+                                            indexArguments[0] = Convert.ToInt16(indexArguments[0]);
                                         }
-										o1 = method.Invoke(t, p);
+										item = method.Invoke(collection, indexArguments);
 									}
 									catch (Exception)
 									{
                                         throw new ResolveException(string.Format("the index {0} is not valid for the collection {1}", s2[1], s2[0]));
 									}
-									targetController = Controller.GetController(path, o1, this);
+									targetController = Controller.GetController(path, item, this);
 									return true;
 								}
 							}
@@ -203,11 +201,11 @@ namespace LanveTec.ENController.UI
 				}
 				else
 				{
-					PropertyInfo o1 = Target.GetType().GetProperty(path, bindingFlags);
-					if (o1 != null)
+					PropertyInfo property = Target.GetType().GetProperty(path, bindingFlags);
+					if (property != null)
 					{
-						object o2 = o1.GetValue(Target, null);
-						targetController = Controller.GetController(path, o2, this);
+						object value = property.GetValue(Target, null);
+						targetController = Controller.GetController(path, value, this);
 						return true;
 					}
 				}
@@ -253,7 +251,7 @@ namespace LanveTec.ENController.UI
 					try
 						{ o = Resolve(path); }
 					catch (Exception e)
-						{ throw Controller.Propogate(string.Format("while resolving path \"{0}\", {1}", path, e.Message), e); }
+						{ throw Controller.Propagate(string.Format("while resolving path \"{0}\", {1}", path, e.Message), e); }
 					o.Run(commandElement);
 					break;
 				case "log":
