@@ -59,6 +59,7 @@ namespace LanveTec.ENController.Tests
 				view.Columns.Add("B");
 				view.Items.Add(new ListViewItem(new[] { "one", "uno" }));
 				view.Items.Add(new ListViewItem(new[] { "two", "dos" }));
+				view.Items.Add(new ListViewItem(new[] { "7", "8" }));
 			}, @"<script>
 	<control path='combo'><select index='1'/></control>
 	<assert id='comboIndex'>{combo/@Text} = 'b'</assert>
@@ -80,6 +81,7 @@ namespace LanveTec.ENController.Tests
 	<control path='view/one'><removeFromSelection/></control>
 	<control path='view/ListViewItem[0]'><toggle/><show/></control>
 	<assert id='viewToggle'>NOT {view/one/@Selected} AND {view/one/@Checked}</assert>
+	<assert id='viewNumericText'>{view/7/8/@Text} = '8' AND {view/ListViewItem[7]/ListViewSubItem[8]/@Text} = '8'</assert>
 </script>");
 			ScriptRunner.AllPass(log);
 		}
@@ -118,6 +120,7 @@ namespace LanveTec.ENController.Tests
 				grid.AllowUserToAddRows = false;
 				grid.Columns.Add("a", "ColA");
 				grid.Columns.Add("b", "ColB");
+				grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "9" });
 				for (int i = 0; i < 40; i++)
 					grid.Rows.Add("a" + i, "b" + i);
 			}, @"<script>
@@ -129,6 +132,13 @@ namespace LanveTec.ENController.Tests
 	<assert id='cellValue'>{grid/@CurrentCell/@RowIndex} = 2 AND {grid/@CurrentCell/@ColumnIndex} = 0</assert>
 	<control path='grid/@Rows[3]/ColB'><select/></control>
 	<assert id='cellHeader'>{grid/@CurrentCell/@RowIndex} = 3 AND {grid/@CurrentCell/@ColumnIndex} = 1</assert>
+	<control path='grid/@Rows[4]/9'><select/></control>
+	<assert id='cellHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 4 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
+	<control path='grid/@Rows[5]/Cells[9]'><select/></control>
+	<assert id='cellsHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 5 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
+	<control path='grid/@Rows[6]/DataGridViewCheckBoxCell[9]'><select/></control>
+	<assert id='cellType'>{grid/@CurrentCell/@RowIndex} = 6 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
+	<control path='grid/@Rows[3]/ColB'><select/></control>
 	<control path='grid'><beginEdit/></control>
 	<assert id='beginEdit'>{grid/@IsCurrentCellInEditMode}</assert>
 	<control path='grid'><endEdit/></control>
@@ -209,7 +219,7 @@ namespace LanveTec.ENController.Tests
 	<control path='box'><setValue>hello world</setValue></control>
 	<control path='box/text[lo]'><select/></control>
 	<assert id='text'>{box/@SelectionStart} = 3 AND {box/@SelectionLength} = 2</assert>
-	<assert id='char'>{box/char[2-4]/@Start} = 2 AND {box/char[2-4]/@End} = 5 AND {box/char[3]/@End} = 4</assert>
+	<assert id='char'>{box/char[2-4]/@Start} = 2 AND {box/char[2-4]/@End} = 5 AND {box/char[3]/@End} = 4 AND NOT EXISTS({box/char[x]})</assert>
 	<assert id='document'>{box/document/@End} = 11 AND {box/selection/@Start} = 3 AND {box/selection/@End} = 5</assert>
 	<control path='box/char[7-8]'><addToSelection/></control>
 	<assert id='add'>{box/@SelectionStart} = 3 AND {box/@SelectionLength} = 6</assert>

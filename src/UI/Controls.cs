@@ -94,7 +94,11 @@ namespace LanveTec.ENController.UI
 				}
 
 				int start, end;
-				TryParseRange(s2[1], out start, out end);
+				if (!TryParseRange(s2[1], out start, out end))
+				{
+					cc = null;
+					return false;
+				}
 
 				cc = new TextBoxRangeController(this.Controller, new TextBoxRange((TextBoxBase)this.Target, start, end));
 				return true;

@@ -23,7 +23,7 @@ namespace LanveTec.ENController.UI
 		private bool TryResolve(string s, out DataGridViewCell c)
 		{
 			int i;
-			if (int.TryParse(s, out i))
+			if (int.TryParse(s, out i) && i >= 0 && i < Cells.Count)
 			{
 				c = Cells[i];
 				return true;
@@ -46,7 +46,7 @@ namespace LanveTec.ENController.UI
 				{
 					if ( ImplementsType(s2[0], Cells[0].GetType()) || s2[0]  == "Cells" || s2[0] == "@Cells")
 					{
-						if (int.TryParse(s2[1], out i))
+						if (int.TryParse(s2[1], out i) && i >= 0 && i < Cells.Count)
 						{
 							c = Cells[i];
 							return true;
@@ -55,7 +55,7 @@ namespace LanveTec.ENController.UI
 				}
 				foreach (DataGridViewCell cell in Cells)
 				{
-					if ( ImplementsType(s2[0], Cells[0].GetType()) || s2[0]  == "Cells" || s2[0] == "@Cells")
+					if ( ImplementsType(s2[0], cell.GetType()) || s2[0]  == "Cells" || s2[0] == "@Cells")
 					{
 						if ((cell.Value != null && s2[1] == cell.Value.ToString()) ||
 							(cell.DataGridView.Columns[cell.ColumnIndex].HeaderCell != null && s2[1] == cell.DataGridView.Columns[cell.ColumnIndex].HeaderCell.Value.ToString()))

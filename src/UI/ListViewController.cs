@@ -27,7 +27,7 @@ namespace LanveTec.ENController.UI
 		{
 			int index;
 
-			if (int.TryParse(xPathstep, out index))
+			if (int.TryParse(xPathstep, out index) && index >= 0 && index < ListViewItems.Count)
 			{
 				result = ListViewItems[index];
 				return true;
@@ -49,7 +49,7 @@ namespace LanveTec.ENController.UI
 					if ((stepComponents.Length == 2) && stepComponents[1].EndsWith("]"))
 						stepComponents[1] = stepComponents[1].Substring(0, stepComponents[1].Length - 1);
 
-					if ((stepComponents.Length == 2) && (stepComponents[0] == "ListViewItem") && int.TryParse(stepComponents[1], out index))
+					if ((stepComponents.Length == 2) && (stepComponents[0] == "ListViewItem") && int.TryParse(stepComponents[1], out index) && index >= 0 && index < ListViewItems.Count)
 					{
 						result = ListViewItems[index];
 						return true;

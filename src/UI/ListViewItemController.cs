@@ -24,7 +24,7 @@ namespace LanveTec.ENController.UI
 		private bool TryResolve(String s,out ListViewItem.ListViewSubItem e)
 		{
 			int number;
-			if(Int32.TryParse(s, out number))
+			if(Int32.TryParse(s, out number) && number >= 0 && number < this.SubItems.Count)
 			{
 				e = this.SubItems[number];
 				return true;
@@ -55,7 +55,7 @@ namespace LanveTec.ENController.UI
 					if(this.SubItems.Count > 0)
 					{
 						if(ImplementsType(c, this.SubItems[0].GetType())
-						   && Int32.TryParse(stringParts[1], out number))
+						   && Int32.TryParse(stringParts[1], out number) && number >= 0 && number < this.SubItems.Count)
 						{
 							e = this.SubItems[number];
 							return true;
