@@ -84,6 +84,7 @@ namespace LanveTec.ENController.Tests
 		[InlineData("'it''s' = \"it's\"")]
 		[InlineData("TRUE XOR FALSE AND NOT (TRUE XOR TRUE) AND (FALSE OR TRUE)")]
 		[InlineData("TRUE = TRUE AND TRUE <> FALSE")]
+		[InlineData("'2-8' = 0 + '5-9' - '1-3' AND '-4-8' = (0 + '-1-2') * '3-4' AND '1-4' = (0 + '2-4') / '1-2'")]
 		public void AppliesEachOperatorFamily(string formula)
 		{
 			Assert.True(Evaluate(formula).BooleanValue);

@@ -94,7 +94,7 @@ namespace LanveTec.ENController.Provider
 			if (!backward)
 			{
 				index = TextBox.Text.IndexOf(text, start, comparison);
-				if (index < 0 || index >= End)
+				if (index < 0 || index + text.Length > End)
 					return null;
 
 				return new TextBoxRange(TextBox, index, index + text.Length);

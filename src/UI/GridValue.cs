@@ -74,7 +74,7 @@ namespace LanveTec.ENController.UI
                     return;
                 if (this.value == null && value is string && ((string)value).Length == 0)
                     return;
-                if (this.value != null || value != null || !this.value.Equals(value))
+                if (this.value == null || value == null || !this.value.Equals(value))
                 {
                     this.value = value;
                     saved = false;

@@ -144,8 +144,8 @@ namespace LanveTec.ENController.UI
 				if (gv.PropertyType is NumericPropertyType)
 				{
 					gridCell.Value = null;
-					gridCell.MinValue -= gv.MinValue;
-					gridCell.MaxValue -= gv.MaxValue;
+					gridCell.MinValue -= gv.MaxValue;
+					gridCell.MaxValue -= gv.MinValue;
 				}
 				else
 					throw new InvalidOperationException(
@@ -186,8 +186,9 @@ namespace LanveTec.ENController.UI
 				if (gv.PropertyType is NumericPropertyType)
 				{
 					gridCell.Value = null;
-					gridCell.MinValue *= gv.MinValue;
-					gridCell.MaxValue *= gv.MaxValue;
+					double[] bounds = { gridCell.MinValue * gv.MinValue, gridCell.MinValue * gv.MaxValue, gridCell.MaxValue * gv.MinValue, gridCell.MaxValue * gv.MaxValue };
+					gridCell.MinValue = Math.Min(Math.Min(bounds[0], bounds[1]), Math.Min(bounds[2], bounds[3]));
+					gridCell.MaxValue = Math.Max(Math.Max(bounds[0], bounds[1]), Math.Max(bounds[2], bounds[3]));
 				}
 				else
 					throw new InvalidOperationException(
@@ -228,8 +229,9 @@ namespace LanveTec.ENController.UI
 				if (gv.PropertyType is NumericPropertyType)
 				{
 					gridCell.Value = null;
-					gridCell.MinValue /= gv.MinValue;
-					gridCell.MaxValue /= gv.MaxValue;
+					double[] bounds = { gridCell.MinValue / gv.MinValue, gridCell.MinValue / gv.MaxValue, gridCell.MaxValue / gv.MinValue, gridCell.MaxValue / gv.MaxValue };
+					gridCell.MinValue = Math.Min(Math.Min(bounds[0], bounds[1]), Math.Min(bounds[2], bounds[3]));
+					gridCell.MaxValue = Math.Max(Math.Max(bounds[0], bounds[1]), Math.Max(bounds[2], bounds[3]));
 				}
 				else
 					throw new InvalidOperationException(
