@@ -139,11 +139,14 @@ namespace LanveTec.ENController.Tests
 		public void ImportsScriptsFromSubfolders()
 		{
 			XmlElement log = ScriptRunner.Run(AddBox, @"<script>
+	<import path='missing/none'/>
 	<import path='sub/first'/>
 	<assert id='after'>{box/@Text} = 'imported'</assert>
 </script>", null,
 				"sub/first.xml", "<script><control path='box'><setValue>imported</setValue></control><import path='deeper/second.xml'/></script>",
 				"sub/deeper/second.xml", "<script><assert id='second'>{box/@Text} = 'imported'</assert></script>");
+			Assert.Single(log.SelectNodes("error[@command='import']"));
+			log.RemoveChild(log.SelectSingleNode("error"));
 			ScriptRunner.AllPass(log);
 			Assert.Equal(2, log.SelectNodes("assert").Count);
 		}
@@ -181,14 +184,17 @@ namespace LanveTec.ENController.Tests
 	<invokeMethod name='NoSuchMethod'/>
 	<control path='box'><invoke/></control>
 	<object path='@Name'><setValue>x</setValue></object>
+	<menu path='File'/>
 	<assert id='formula'>1 +</assert>
 	<assert id='last'>TRUE</assert>
 </script>");
-			string[] commands = { "control", "control", "unknown", "send", "invokeMethod", "invokeMethod", "invoke", "setValue" };
+			string[] commands = { "control", "control", "unknown", "send", "invokeMethod", "invokeMethod", "invoke", "setValue", "menu" };
 			XmlNodeList errors = log.SelectNodes("error[@command]");
 			Assert.Equal(commands.Length, errors.Count);
 			for (int i = 0; i < commands.Length; i++)
 				Assert.Equal(commands[i], ((XmlElement)errors[i]).GetAttribute("command"));
+			Assert.StartsWith("path property is not specified", errors[0].InnerText);
+			Assert.Equal("the form \"mainForm\" does not contain a menu strip", errors[8].InnerText);
 			Assert.NotNull(log.SelectSingleNode("error[@id='formula']"));
 			Assert.Equal("pass", log.SelectSingleNode("assert[@id='last']").InnerText);
 		}

@@ -36,7 +36,7 @@ namespace LanveTec.ENController.UI
 						}
 					}
 					throw new InvalidOperationException(
-						"the form \"{0}\" does not contain a menu strip");
+						string.Format("the form \"{0}\" does not contain a menu strip", form.Name));
 				case "close":
 					form.Close();
 					break;

@@ -245,7 +245,7 @@ namespace LanveTec.ENController.UI
 				case "control":
 				case "object":
                     if (!commandElement.HasAttribute("path"))
-						throw new ArgumentException("commandElement", "path property is not specified");
+						throw new ArgumentException("path property is not specified", "commandElement");
 					string path = commandElement.GetAttribute("path");
 					ObjectController o;
 					try
@@ -301,11 +301,11 @@ namespace LanveTec.ENController.UI
 						string s = commandElement.GetAttribute("path");
 						if (!Path.HasExtension(s))
 							s = Path.ChangeExtension(s, "xml");
-						Directory.SetCurrentDirectory(controller.ScriptDirectory);
-						controller.ScriptDirectory = Path.GetDirectoryName(Path.GetFullPath(s));
-						Directory.SetCurrentDirectory(controller.ScriptDirectory);
 						try
 						{
+							Directory.SetCurrentDirectory(controller.ScriptDirectory);
+							controller.ScriptDirectory = Path.GetDirectoryName(Path.GetFullPath(s));
+							Directory.SetCurrentDirectory(controller.ScriptDirectory);
 							XmlDocument d = new XmlDocument();
 							d.XmlResolver = null;
 							d.Load(Path.Combine(controller.ScriptDirectory, Path.GetFileName(s)));
