@@ -132,13 +132,6 @@ namespace LanveTec.ENController.Tests
 	<assert id='cellValue'>{grid/@CurrentCell/@RowIndex} = 2 AND {grid/@CurrentCell/@ColumnIndex} = 0</assert>
 	<control path='grid/@Rows[3]/ColB'><select/></control>
 	<assert id='cellHeader'>{grid/@CurrentCell/@RowIndex} = 3 AND {grid/@CurrentCell/@ColumnIndex} = 1</assert>
-	<control path='grid/@Rows[4]/9'><select/></control>
-	<assert id='cellHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 4 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
-	<control path='grid/@Rows[5]/Cells[9]'><select/></control>
-	<assert id='cellsHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 5 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
-	<control path='grid/@Rows[6]/DataGridViewCheckBoxCell[9]'><select/></control>
-	<assert id='cellType'>{grid/@CurrentCell/@RowIndex} = 6 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
-	<control path='grid/@Rows[3]/ColB'><select/></control>
 	<control path='grid'><beginEdit/></control>
 	<assert id='beginEdit'>{grid/@IsCurrentCellInEditMode}</assert>
 	<control path='grid'><endEdit/></control>
@@ -149,6 +142,12 @@ namespace LanveTec.ENController.Tests
 	<assert id='scroll'>{grid/VScrollBar/@Value} = {grid/VScrollBar/@LargeChange}</assert>
 	<control path='grid'><setScrollPercent verticalPercent='100'/></control>
 	<assert id='percent'>{grid/VScrollBar/@Value} = {grid/VScrollBar/@Maximum}</assert>
+	<control path='grid/@Rows[4]/9'><select/></control>
+	<assert id='cellHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 4 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
+	<control path='grid/@Rows[5]/Cells[9]'><select/></control>
+	<assert id='cellsHeaderBeyondCount'>{grid/@CurrentCell/@RowIndex} = 5 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
+	<control path='grid/@Rows[6]/DataGridViewCheckBoxCell[9]'><select/></control>
+	<assert id='cellType'>{grid/@CurrentCell/@RowIndex} = 6 AND {grid/@CurrentCell/@ColumnIndex} = 2</assert>
 </script>");
 			ScriptRunner.AllPass(log);
 		}
